@@ -562,20 +562,20 @@ namespace RocketRacer.Game
 			effectTextures = new Texture[EffectTextureFilenames.Length];
 			for (int num = 0; num < effectTextures.Length; num++)
 			{
-				effectTextures[num] = new Texture(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory + "\\" + EffectTextureFilenames[num]);
+				effectTextures[num] = new Texture(System.IO.Path.Combine(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory, EffectTextureFilenames[num]));
 			}
 			
-			laserTexture = new Texture(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory + "\\Laser.dds");
+			laserTexture = new Texture(System.IO.Path.Combine(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory, "Laser.dds"));
 
 			// Stored in static fields, so the last constructed instance wins, and the static
 			// shield methods need an instance to have been created first.
-			shieldTexture = new Texture(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory + "\\Effect_Shield2.dds");
+			shieldTexture = new Texture(System.IO.Path.Combine(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory, "Effect_Shield2.dds"));
 			shieldLoopSound = new Sample("ShieldLoop.wav");
 
 			explosionTextures = new AnimatedTexture[ExplosionTextureFilenames.Length];
 			for (int num = 0; num < explosionTextures.Length; num++)
 			{
-				explosionTextures[num] = new AnimatedTexture(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory + "\\" + ExplosionTextureFilenames[num]);
+				explosionTextures[num] = new AnimatedTexture(System.IO.Path.Combine(RocketRacer.Helpers.Directories.TextureEffectsSubDirectory, ExplosionTextureFilenames[num]));
 			}
 
 			// Replaces the array created by the static initializer.

@@ -507,16 +507,16 @@ namespace RocketRacer.Game
 					for (int i = 0; i < 11; i++)
 					{
 						// Slot 10 takes the model at index 10, the second "GateGoal".
-						if (i == (int)GateType.HighScoreGate)
-							// Skip HighScoreGate (background image for display leaderboard)
+						if (i == (int)GateType.BlackHole)
+							// Skip black holes (drawn as effects in Render)
 							continue;
 						// Get right model
 						int gateModelIndex = i;
 						if (i >= GateModelFilenames.Length)
 							gateModelIndex--;
 						// Animation only for the arcade gates
-						bool mustAnimateThisGate = (i == (int)GateType.ArcadeGate ||
-							i == (int)GateType.Arcade2Gate || i == (int)GateType.Arcade3Gate);
+						bool mustAnimateThisGate = (i == (int)GateType.ArcadeGate01 ||
+							i == (int)GateType.ArcadeGate02 || i == (int)GateType.ArcadeGate03);
 						// Setup shader and render params (will increase the fps)
 						shader.UpdateMaterialParameters(gateModels[gateModelIndex].FirstMaterial);
 						objectColor = Color.White;
@@ -600,16 +600,16 @@ namespace RocketRacer.Game
 					// Show all gates
 					for (int i = 0; i < 11; i++)
 					{
-						if (i == (int)GateType.HighScoreGate)
-							// Skip HighScoreGate (background image for display leaderboard)
+						if (i == (int)GateType.BlackHole)
+							// Skip black holes (drawn as effects in Render)
 							continue;
 						// Get right model
 						int gateModelIndex = i;
 						if (i >= GateModelFilenames.Length)
 							gateModelIndex--;
 						// Animation only for the arcade gates
-						bool mustAnimateThisGate = (i == (int)GateType.ArcadeGate ||
-							i == (int)GateType.Arcade2Gate || i == (int)GateType.Arcade3Gate);
+						bool mustAnimateThisGate = (i == (int)GateType.ArcadeGate01 ||
+							i == (int)GateType.ArcadeGate02 || i == (int)GateType.ArcadeGate03);
 						// Setup shader and render params (will increase the fps)
 						objectColor = Color.White;
 						lastUpdatedAlpha = 1;
@@ -721,7 +721,7 @@ namespace RocketRacer.Game
 			// Show distances to gates
 			for (int i = 0; i < 11; i++)
 			{
-				if (i == (int)GateType.HighScoreGate || i == (int)GateType.FinalGate)
+				if (i == (int)GateType.BlackHole || i == (int)GateType.FinalGate)
 					continue;
 				foreach (Gate gate in gates[i])
 				{

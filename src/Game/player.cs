@@ -341,22 +341,22 @@ namespace RocketRacer.Game
         ///</summary>
         public static void HandleGameLogic(GameAsteroidManager asteroidManager, RocketRacerForm form)
         {
-            // Explosion timers use -1 for not started; a running one stops at 0 and never goes
-            // back to -1 here, so the countdown stays frozen until Reset.
+            // Explosion timers use -1 for not started; a finished one goes back to -1, so control
+            // and the countdown resume.
             if (explosionTimeoutMs >= 0)
             {
                 explosionTimeoutMs -= ElapsedTime.MsLastFrame;
-                if (explosionTimeoutMs < 0) explosionTimeoutMs = 0;
+                if (explosionTimeoutMs < 0) explosionTimeoutMs = -1;
             }
             if (explosionTimeoutMs2 >= 0)
             {
                 explosionTimeoutMs2 -= ElapsedTime.MsLastFrame;
-                if (explosionTimeoutMs2 < 0) explosionTimeoutMs2 = 0;
+                if (explosionTimeoutMs2 < 0) explosionTimeoutMs2 = -1;
             }
             if (explosionTimeoutMs3 >= 0)
             {
                 explosionTimeoutMs3 -= ElapsedTime.MsLastFrame;
-                if (explosionTimeoutMs3 < 0) explosionTimeoutMs3 = 0;
+                if (explosionTimeoutMs3 < 0) explosionTimeoutMs3 = -1;
             }
             if (cameraWobbelTimeoutMs > 0)
             {
@@ -369,8 +369,8 @@ namespace RocketRacer.Game
             if (GameOver) return;
 
 
-            // One second is taken off the countdown only while no explosion has ever started this
-            // game and the player is not in a tunnel.
+            // One second is taken off the countdown only while no explosion is running and the
+            // player is not in a tunnel.
             if (explosionTimeoutMs == -1 && explosionTimeoutMs2 == -1 && explosionTimeoutMs3 == -1 &&
                 (ElapsedTime.EveryMs(LifeTimeZoomAndAccelerateMs) &&
                 currentlyInTunnel == false)
@@ -399,10 +399,12 @@ namespace RocketRacer.Game
                 asteroidManager.PlayRocketMotorSound(0.86f);
             }
 
-            // This can drop below zero; SpeedItemActive checks for > 0, so the boost ends, but the
-            // music check below needs exactly 0.
+            // Stops at 0, which the music check below and the Speed setter need.
             if (speedGateTimeout > 0)
+            {
                 speedGateTimeout -= ElapsedTime.MsLastFrame;
+                if (speedGateTimeout < 0) speedGateTimeout = 0;
+            }
 
             if (collectedItem != null)
             {

@@ -90,7 +90,7 @@ namespace RocketRacer.GameScreens
 			{
 				if (XInputLevelSelectionY <= 0)
 				{
-					XInputLevelSelectionY = 2;
+					XInputLevelSelectionY = 3;
 				}
 
 				--XInputLevelSelectionY;

@@ -93,7 +93,7 @@ namespace RocketRacer.Graphics {
                 setFilename = setFilename + ".x";
             modelFilename = setFilename;
 
-            string filename = Directories.ModelsDirectory + @"\" + modelFilename;
+            string filename = Path.Combine(Directories.ModelsDirectory, modelFilename);
             if (File.Exists(filename) == false) {
                 error = "File " + modelFilename + " does not exists!";
                 Log.Write("Failed to load animated model: " + error);
