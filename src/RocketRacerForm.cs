@@ -76,14 +76,6 @@ namespace RocketRacer
 		}
 
 		/// <summary>
-		/// Mouse position in client coordinates, read once per frame.
-		/// </summary>
-		public Point MousePos
-		{
-			get { return mousePos; }
-		}
-
-		/// <summary>
 		/// Moves the system cursor to a point given in client coordinates.
 		/// </summary>
 		public Point DynamicMousePosition

@@ -13,7 +13,7 @@ namespace RocketRacer.Game
 		public const float SectorSize = 200f;
 
 		/// <summary>
-		/// Set by the mission for the level being flown; GetPosition centres the columns on currentLevelWidth.
+		/// Set by the mission selection for the level being flown.
 		/// </summary>
 		public static int currentLevelNumber = 0;
 		public static int currentLevelWidth = 0;
@@ -65,11 +65,11 @@ namespace RocketRacer.Game
 		}
 
 		/// <summary>
-		/// World position of a sector; column (currentLevelWidth - 1) / 2 is the centre line, x = 0.
+		/// World position of a sector; column (Width - 1) / 2 is the centre line, x = 0.
 		/// </summary>
-		public static Vector3 GetPosition(float column, float row, float height)
+		public Vector3 GetPosition(float column, float row, float height)
 		{
-			return new Vector3((column - (currentLevelWidth - 1) / 2f) * SectorSize,
+			return new Vector3((column - (width - 1) / 2f) * SectorSize,
 				height * SectorSize, row * SectorSize);
 		}
 	}

@@ -20,14 +20,12 @@ namespace RocketRacer.GameFiles
 			XmlElement root = document.DocumentElement;
 			Level level = new Level(root.GetAttribute("Description"),
 				(int)GetNumber(root, "Width", 9), (int)GetNumber(root, "Length", 40));
-			// Level.GetPosition centres the columns on this width
-			Level.currentLevelWidth = level.Width;
 			foreach (XmlNode node in root.ChildNodes)
 			{
 				XmlElement element = node as XmlElement;
 				if (element == null)
 					continue;
-				Vector3 position = Level.GetPosition(GetNumber(element, "Column", 0),
+				Vector3 position = level.GetPosition(GetNumber(element, "Column", 0),
 					GetNumber(element, "Row", 0), GetNumber(element, "Height", 0));
 				if (element.Name == "Asteroid")
 					level.asteroids.Add(new Asteroid(position,

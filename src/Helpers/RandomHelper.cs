@@ -19,13 +19,5 @@ namespace RocketRacer.Helpers
 		{
 			return new Vector3(GetRandomFloat(min, max), GetRandomFloat(min, max), GetRandomFloat(min, max));
 		}
-
-		/// <summary>
-		/// 0 to max - 1.
-		/// </summary>
-		public static int GetRandomInt(int max)
-		{
-			return random.Next(max);
-		}
 	}
 }

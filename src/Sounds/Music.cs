@@ -58,13 +58,5 @@ namespace RocketRacer.Sounds
 				gameMusic.Stop();
 			starItemMusic.Play();
 		}
-
-		public void Stop()
-		{
-			if (gameMusic != null)
-				gameMusic.Stop();
-			if (starItemMusic != null)
-				starItemMusic.Stop();
-		}
 	}
 }

@@ -358,16 +358,6 @@ namespace Microsoft.DirectX.Direct3D {
 		}
 
 		/// <summary>
-		/// Last value set for this parameter, null if none.
-		/// </summary>
-		public object GetValue(string parameter) {
-			object value;
-			if (values.TryGetValue(parameter, out value))
-				return value;
-			return null;
-		}
-
-		/// <summary>
 		/// Returns the number of passes: always 1.
 		/// </summary>
 		public int Begin(FX flags) {

@@ -91,13 +91,6 @@ namespace Microsoft.DirectX.DirectInput {
 		public void Acquire() {
 		}
 
-		/// <summary>
-		/// Releases all keys and buttons.
-		/// </summary>
-		public void Unacquire() {
-			OnDeactivate(null, EventArgs.Empty);
-		}
-
 		public KeyboardState GetCurrentKeyboardState() {
 			return new KeyboardState(new Dictionary<Key, bool>(keysDown));
 		}

@@ -166,10 +166,6 @@ namespace Microsoft.DirectX.Direct3D {
 			this.materials = materials;
 		}
 
-		public ExtendedMaterial[] GetMaterials() {
-			return materials;
-		}
-
 		public void SetEffectInstances(EffectInstance[] effectInstances) {
 			this.effectInstances = effectInstances;
 		}

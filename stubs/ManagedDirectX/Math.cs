@@ -152,10 +152,6 @@ namespace Microsoft.DirectX {
 			return FromNumerics(Num.Matrix4x4.CreateRotationY(angle));
 		}
 
-		public static Matrix RotationZ(float angle) {
-			return FromNumerics(Num.Matrix4x4.CreateRotationZ(angle));
-		}
-
 		/// <summary>
 		/// Roll around Z, then pitch around X, then yaw around Y.
 		/// </summary>
