@@ -62,14 +62,12 @@ namespace RocketRacer.GameScreens
 		static HelpTextQueue helpTexts = new HelpTextQueue();
 		static List<GateTime> gateTimes = new List<GateTime>();
 
-		Level level;
 		Texture[] helpTextSheets;
 		Font font;
 		bool quit = false;
 
 		public Mission(Level setLevel, RocketRacerForm form)
 		{
-			level = setLevel;
 			Player.Reset(setLevel.Description);
 			Player.playTimeInSeconds = Player.MaxPlayTime;
 			form.asteroidManager.CurrentLevel = setLevel;
@@ -145,7 +143,6 @@ namespace RocketRacer.GameScreens
 			GraphicForm.ViewMatrix = GraphicForm.ViewMatrix * Matrix.Translation(0, 0,
 				-Player.Speed * Player.movementSpeedPerSecond * ElapsedTime.MoveFactorPerSecond);
 
-			gateTimes.Clear();
 			form.asteroidManager.Render(form.inGameTexture, form.effectManager.LightEffectTexture);
 			form.effectManager.HandleAllEffects();
 			Player.HandleGameLogic(form.asteroidManager, form);
@@ -162,7 +159,7 @@ namespace RocketRacer.GameScreens
 			form.asteroidManager.ShowHitDirectionEffect();
 
 			// Distance to the target (the list was cleared by asteroidManager.Render).
-			Vector3 target = level.TargetPosition;
+			Vector3 target = form.asteroidManager.TargetPosition;
 			if (!Player.GameOver && GraphicForm.IsInFrontOfCamera(target))
 				GameAsteroidManager.AddDistanceToBeDisplayed(GraphicForm.Convert3DPointTo2D(target),
 					(target - GraphicForm.CameraPos).Length(), 1f, GameAsteroidManager.ProductLogo.None);

@@ -174,11 +174,7 @@ namespace RocketRacer.Graphics
 				device.RenderState.SourceBlend = Blend.One;
 				device.RenderState.DestinationBlend = Blend.One;
 			}
-			if (Texture.currentlySelectedTexture != texture)
-			{
-				device.SetTexture(0, texture);
-				Texture.currentlySelectedTexture = texture;
-			}
+			Texture.Select(texture);
 			device.VertexFormat = CustomVertex.PositionColoredTextured.Format;
 			device.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, vertices);
 		}

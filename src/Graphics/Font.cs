@@ -42,13 +42,8 @@ namespace RocketRacer.Graphics
 		/// </summary>
 		public void WriteSmallTextCentered(int x, int y, string text, float alpha)
 		{
-			int a = (int)(alpha * 255);
-			if (a < 0)
-				a = 0;
-			if (a > 255)
-				a = 255;
 			smallD3DFont.DrawText(null, text, RectAround(x, y), CenteredFormat,
-				Color.FromArgb(a, Color.White));
+				Texture.ColorWithAlpha(Color.White, alpha));
 		}
 
 		const DrawTextFormat CenteredFormat =

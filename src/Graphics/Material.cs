@@ -58,7 +58,7 @@ namespace RocketRacer.Graphics
 		{
 			GraphicForm.DirectXDevice.Material = d3dMaterial;
 			if (diffuseTexture != null)
-				diffuseTexture.Select();
+				Texture.Select(diffuseTexture.D3DTexture);
 		}
 	}
 }

@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using RocketRacer.Helpers;
 
 namespace RocketRacer.Graphics
 {
@@ -101,8 +101,7 @@ namespace RocketRacer.Graphics
 		/// </summary>
 		public static bool IsRocketMode(string modelName)
 		{
-			return modelName != null &&
-				modelName.IndexOf("Rocket", StringComparison.OrdinalIgnoreCase) >= 0;
+			return StringHelper.Contains(modelName, "Rocket");
 		}
 	}
 }

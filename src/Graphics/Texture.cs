@@ -76,14 +76,14 @@ namespace RocketRacer.Graphics
 		}
 
 		/// <summary>
-		/// Set this texture on stage 0 (if not already set).
+		/// Set a texture on stage 0 (if not already set).
 		/// </summary>
-		public void Select()
+		public static void Select(D3D.Texture texture)
 		{
-			if (currentlySelectedTexture != d3dTexture)
+			if (currentlySelectedTexture != texture)
 			{
-				GraphicForm.DirectXDevice.SetTexture(0, d3dTexture);
-				currentlySelectedTexture = d3dTexture;
+				GraphicForm.DirectXDevice.SetTexture(0, texture);
+				currentlySelectedTexture = texture;
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace RocketRacer.Graphics
 		{
 			if (d3dTexture == null)
 				return;
-			int col = ColorWithAlpha(color, alpha);
+			int col = ColorWithAlpha(color, alpha).ToArgb();
 			CustomVertex.TransformedColoredTextured[] vertices =
 				new CustomVertex.TransformedColoredTextured[] {
 				new CustomVertex.TransformedColoredTextured(rect.Left, rect.Top, 0, 1, col, u1, v1),
@@ -135,7 +135,7 @@ namespace RocketRacer.Graphics
 		{
 			if (d3dTexture == null)
 				return;
-			int col = ColorWithAlpha(color, alpha);
+			int col = ColorWithAlpha(color, alpha).ToArgb();
 			float cos = (float)Math.Cos(rotation);
 			float sin = (float)Math.Sin(rotation);
 			// Corners top left, top right, bottom left, bottom right
@@ -155,22 +155,22 @@ namespace RocketRacer.Graphics
 
 		void DrawVertices(CustomVertex.TransformedColoredTextured[] vertices)
 		{
-			Select();
+			Select(d3dTexture);
 			GraphicForm.DirectXDevice.VertexFormat = CustomVertex.TransformedColoredTextured.Format;
 			GraphicForm.DirectXDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, vertices);
 		}
 
 		/// <summary>
-		/// Color as int with its alpha from alpha (0..1).
+		/// Color with its alpha from alpha (clamped to 0..1).
 		/// </summary>
-		static int ColorWithAlpha(Color color, float alpha)
+		internal static Color ColorWithAlpha(Color color, float alpha)
 		{
 			int a = (int)(alpha * 255);
 			if (a < 0)
 				a = 0;
 			if (a > 255)
 				a = 255;
-			return Color.FromArgb(a, color).ToArgb();
+			return Color.FromArgb(a, color);
 		}
 
 		public void Dispose()

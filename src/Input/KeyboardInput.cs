@@ -11,8 +11,7 @@ namespace RocketRacer.Input
 	{
 		Device device;
 		KeyboardState state;
-		bool escapeLastFrame = false;
-		bool spaceLastFrame = false;
+		KeyboardState lastState;
 
 		public KeyboardInput(Control window)
 		{
@@ -20,12 +19,12 @@ namespace RocketRacer.Input
 			device.SetCooperativeLevel(window, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
 			device.Acquire();
 			state = device.GetCurrentKeyboardState();
+			lastState = state;
 		}
 
 		public void Update()
 		{
-			escapeLastFrame = Escape;
-			spaceLastFrame = state[Key.Space];
+			lastState = state;
 			state = device.GetCurrentKeyboardState();
 		}
 
@@ -44,12 +43,12 @@ namespace RocketRacer.Input
 
 		public bool EscapeJustPressed
 		{
-			get { return Escape && !escapeLastFrame; }
+			get { return Escape && !lastState[Key.Escape]; }
 		}
 
 		public bool SpaceJustPressed
 		{
-			get { return state[Key.Space] && !spaceLastFrame; }
+			get { return state[Key.Space] && !lastState[Key.Space]; }
 		}
 	}
 }

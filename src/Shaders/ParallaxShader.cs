@@ -70,7 +70,6 @@ namespace RocketRacer.Shaders
 
 		public void Start()
 		{
-			effect.Technique = "ParallaxMapping";
 			effect.Begin(FX.None);
 			effect.BeginPass(0);
 		}
