@@ -73,7 +73,7 @@ namespace RocketRacer.Game
 		public void PlayRocketMotorSound(float volume)
 		{
 			rocketMotorSound.PlayLooped();
-			rocketMotorSound.Volume = 0.7f; // Reset to highest volume
+			rocketMotorSound.Volume = volume;
 		}
 
 		public void ChangeRocketMotorPitchEffect(float pitchFactor)
@@ -257,6 +257,15 @@ namespace RocketRacer.Game
 			for (int i = 0; i < GateSoundFilenames.Length; i++)
 				if (gateSounds[i] != null)
 					gateSounds[i].Dispose();
+			rocketMotorSound.Dispose();
+			victorySound.Dispose();
+			defeatSound.Dispose();
+			foreach (AnimatedModel model in itemModels)
+				model.Dispose();
+			foreach (AnimatedModel model in gateModels)
+				model.Dispose();
+			foreach (AnimatedModel model in gateKeyOpenModels)
+				model.Dispose();
             if (hitDirectionTexture != null) hitDirectionTexture.Dispose();
         }
         #endregion

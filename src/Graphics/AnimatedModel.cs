@@ -171,6 +171,9 @@ namespace RocketRacer.Graphics {
             curTime = (int)(curTime * 10000) %
                       (int)(curPeriod * 10000)
                       / 10000f;
+            // A time still below the offset leaves a negative remainder, so move it into the cycle.
+            if (curTime < 0)
+                curTime += curPeriod;
             // True only during the first frame's worth of time after the cycle wraps, so with a
             // last frame of 16 ms it is true while the wrapped time is below 0.016 seconds.
             return (curTime < ElapsedTime.MsLastFrame / 1000f);
@@ -194,6 +197,9 @@ namespace RocketRacer.Graphics {
                     );
             if (rootFrame.AnimationController != null)
                 rootFrame.AnimationController.Dispose();
+            foreach (AnimationController controller in additionalAnimationControllers)
+                if (controller != null)
+                    controller.Dispose();
         }
 
         /// <summary>
@@ -624,6 +630,8 @@ namespace RocketRacer.Graphics {
                     setMeshData.Mesh = curMesh;
                     this.MeshData = setMeshData;
                 } catch (System.Exception e) {
+                    // Keep the loaded mesh, so drawing and collision still find it.
+                    this.MeshData = setMeshData;
                     Log.Write("Failed to load the animated model meshes: " + e.ToString());
                 }
             }
