@@ -1,16 +1,3 @@
-using System.Windows.Forms;
-using System.Drawing;
-using Microsoft.DirectX;
-using Microsoft.DirectX.DirectInput;
-using Microsoft.DirectX.Direct3D;
-using Microsoft.DirectX.DirectSound;
-using Microsoft.DirectX.AudioVideoPlayback;
-using System.Xml.Serialization;
-using System;
-using RocketRacer.Input;
-using RocketRacer.Graphics;
-
-
 #region RocketRacer Namespace Level
 namespace RocketRacer.Game
 {
@@ -280,8 +267,8 @@ namespace RocketRacer.Game
             {
                 case ItemType.Health:
                     health += 0.5f;
-                    if (health > 1f)
-                        health = 1f;
+                    if (health > MaxHealth)
+                        health = MaxHealth;
                     Mission.AddGameText(Mission.RocketRacerHelpTexts1.Health);
                     // The active item is parked in collectedItem while a health item runs one
                     // Update for its effect, then put back; any item the player had collected but
@@ -463,7 +450,7 @@ namespace RocketRacer.Game
                     // A hit costs 0.1 plus 1.5 times the impact speed; a hit at full health always
                     // leaves 0.1, so one crash cannot kill a healthy player.
                     health -= 0.1f + impactSpeed * 1.5f;
-                    if (oldHealth == 1f && health <= 0f) health = 0.1f;
+                    if (oldHealth == MaxHealth && health <= 0f) health = 0.1f;
                     Player.Speed = MinSpeed;
                 }
                 if (asteroidManager.PlayerGateCollision(asteroidManager, GraphicForm.CameraPos))
@@ -511,7 +498,7 @@ namespace RocketRacer.Game
                 currentlyInTunnel = playerInAnyWarpTunnel;
 
                 // Shows the warning once, when health first falls to 0.25 or less this frame.
-                if (health > 0f && health <= MinSpeed && oldHealth > 0.25f)
+                if (health > 0f && health <= 0.25f && oldHealth > 0.25f)
                     Mission.AddGameText(Mission.RocketRacerHelpTexts2.WarningEnergyLow);
             }
 
@@ -569,8 +556,8 @@ namespace RocketRacer.Game
                 asteroidManager.KillAllInnerSectorAsteroids();
             }
             
-            // Gate 10 is the level goal; within 200 units the level counts as won.
-            if ((asteroidManager.gates[10][0].Position -
+            // The final gate is the level goal; within 200 units the level counts as won.
+            if ((asteroidManager.gates[(int)GateType.FinalGate][0].Position -
                 GraphicForm.CameraPos).Length() < 200f)
             {
                 victory = true;
@@ -585,7 +572,7 @@ namespace RocketRacer.Game
                 // 60000 ms.
                 int max = asteroidManager.CurrentLevel.Length / 2 * LifeTimeZoomAndAccelerateMs;
                 if (Player.gameTimeMs < max)
-                    Player.score += ((int)(max) - Player.gameTimeMs) / 25;
+                    Player.score += (max - Player.gameTimeMs) / 25;
                 Player.score += (int)(Player.health * 1000f);
                 GameForm.Mouse.Update();
                 GameForm.Keyboard.Update();
