@@ -217,21 +217,21 @@ namespace RocketRacer.Game
 					foreach (Gate gate in gates[i])
 						gate.Active = true;
 				}
-				// Slot 10 is always rebuilt with exactly one final gate placed at TargetPosition,
-				// whatever the level holds.
-				gates[10] = new List<Gate>();
+				// The final gate slot is always rebuilt with exactly one final gate placed at
+				// TargetPosition, whatever the level holds.
+				gates[(int)GateType.FinalGate] = new List<Gate>();
 				Gate finalGate = new Gate(GateType.FinalGate);
 				finalGate.Position = TargetPosition;
-				gates[10].Add(finalGate);
+				gates[(int)GateType.FinalGate].Add(finalGate);
 				// Do some precalculations for better performance at runtime
 				warpTunnels.Clear();
-				// Teleport gates in slot 2 are linked by matching LinkID to ID within the same
-				// slot. Every match adds a tunnel, so duplicate IDs give several tunnels, and a
-				// gate with no match gives none.
-				foreach (Gate gate in gates[2])
+				// Teleport gates are linked by matching LinkID to ID within their slot. Every
+				// match adds a tunnel, so duplicate IDs give several tunnels, and a gate with no
+				// match gives none.
+				foreach (Gate gate in gates[(int)GateType.TeleporterGate])
 				{
 					if (!String.IsNullOrEmpty(gate.LinkID))
-						foreach (Gate destination in gates[2])
+						foreach (Gate destination in gates[(int)GateType.TeleporterGate])
 							if (destination.ID == gate.LinkID)
 								warpTunnels.Add(new WarpTunnel(gate.Position, destination.Position));
 				}
@@ -281,18 +281,18 @@ namespace RocketRacer.Game
 				remToDisplayDistance.Add(new PosAndDistance(screenPos, distance, alpha, productLogo));
 			else
 			{
-				// Overwrite old pos and distance with lowest distance
-				float lowestDistance = float.MinValue;
+				// Overwrite old pos and distance with highest distance
+				float highestDistance = float.MinValue;
 				PosAndDistance toRemove = null;
 				foreach (PosAndDistance pad in remToDisplayDistance)
 				{
-					if (pad.distance > lowestDistance)
+					if (pad.distance > highestDistance)
 					{
-						lowestDistance = pad.distance;
+						highestDistance = pad.distance;
 						toRemove = pad;
 					}
 				}
-				if (distance < lowestDistance)
+				if (distance < highestDistance)
 				{
 					toRemove.pos = screenPos;
 					toRemove.distance = distance;
@@ -377,7 +377,7 @@ namespace RocketRacer.Game
 							// If close, pickup
 							float size = ItemSize;
 							// Certain items do have a bigger size
-							if (itemNum >= 5)
+							if (itemNum >= (int)ItemType.Key01)
 								size *= 1.85f;
 							// Pickup radius is size * 2.121. Example: 70 * 2.121 = 148.5 for
 							// normal items. Types 5 and up are scaled by 1.85 to 129.5, giving a
@@ -452,7 +452,7 @@ namespace RocketRacer.Game
 							// If close, pickup
 							float size = ItemSize;
 							// Certain items do have a bigger size
-							if (itemNum >= 5)
+							if (itemNum >= (int)ItemType.Key01)
 								size *= 1.85f;
 							if (distance <= size * 2.121f)
 							{
@@ -579,11 +579,11 @@ namespace RocketRacer.Game
 							AnimatedModel currentGateModel = gateModels[gateModelIndex];
 							// Key gates in slots 6 to 8 switch to their open model once the player
 							// holds the matching key.
-							if (i == 6 && Player.gotKey[0])
+							if (i == (int)GateType.KeyGate01 && Player.gotKey[0])
 								currentGateModel = gateKeyOpenModels[0];
-							else if (i == 7 && Player.gotKey[1])
+							else if (i == (int)GateType.KeyGate02 && Player.gotKey[1])
 								currentGateModel = gateKeyOpenModels[1];
-							else if (i == 8 && Player.gotKey[2])
+							else if (i == (int)GateType.KeyGate03 && Player.gotKey[2])
 								currentGateModel = gateKeyOpenModels[2];
 							// Render gate
 							if (mustAnimateThisGate)
@@ -668,11 +668,11 @@ namespace RocketRacer.Game
 								GraphicForm.DirectXDevice.Material = material;
 							}
 							AnimatedModel currentGateModel = gateModels[gateModelIndex];
-							if (i == 6 && Player.gotKey[0])
+							if (i == (int)GateType.KeyGate01 && Player.gotKey[0])
 								currentGateModel = gateKeyOpenModels[0];
-							else if (i == 7 && Player.gotKey[1])
+							else if (i == (int)GateType.KeyGate02 && Player.gotKey[1])
 								currentGateModel = gateKeyOpenModels[1];
-							else if (i == 8 && Player.gotKey[2])
+							else if (i == (int)GateType.KeyGate03 && Player.gotKey[2])
 								currentGateModel = gateKeyOpenModels[2];
 							// Render gate
 							if (mustAnimateThisGate)
@@ -697,7 +697,7 @@ namespace RocketRacer.Game
 			}
 			catch (Exception ex)
 			{
-				Log.Write("Failed to execute ShowAllItems: " + ex.ToString());
+				Log.Write("Failed to execute ShowAllGates: " + ex.ToString());
 			}
 		}
 
@@ -793,7 +793,7 @@ namespace RocketRacer.Game
             Render();
 
             // add effects
-            foreach (Gate g in gates[9])
+            foreach (Gate g in gates[(int)GateType.BlackHole])
 			{
 				// The black hole effect is always added, but its pull is applied only within 5100
 				// of the camera.
