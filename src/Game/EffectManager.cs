@@ -313,7 +313,7 @@ namespace RocketRacer.Game
 					{
 						// Fades over the last 20% of life: at relativeTime 0.9 alpha is A * 0.5.
 						// The byte cast wraps rather than clamps if the factor leaves 0..1.
-						col = Color.FromArgb((int)(byte)(color.A * (1 - ((relativeTime - 0.8f) * 5))), color);
+						col = Color.FromArgb((byte)(color.A * (1 - ((relativeTime - 0.8f) * 5))), color);
 					}
 
 					int count = EffectTextureNum[(int)type];
@@ -348,7 +348,7 @@ namespace RocketRacer.Game
 						{
 							alpha = relativeTime * 10f;
 						}
-						else if ((int)type == (int)EffectType.Smoke)
+						else if (type == EffectType.Smoke)
 						{
 							// Smoke fades linearly from full at 10% of life to zero at its end.
 							alpha = 1.0f - ((relativeTime - 0.1f) / 0.9f);
@@ -426,14 +426,14 @@ namespace RocketRacer.Game
 								renderPos + new Vector3(-28, -1000, 250) * distModify,
 								renderPos + new Vector3(35, 1000, -250) * distModify,
 								renderSize * 134 / 1000,
-								Color.FromArgb((int)(byte)(115 * distModify * alpha), 255, 255, 210));
+								Color.FromArgb((byte)(115 * distModify * alpha), 255, 255, 210));
 						}
                     }
-                    else if (distance > 841.50006f)
+                    else if (distance > 841.5f)
                     {
                         // General distance fade: full alpha up to 841.5, reaching zero at 1122,
                         // which matches the removal distance below.
-                        alpha *= 1.0f - (distance - 841.50006f) / 280.5f;
+                        alpha *= 1.0f - (distance - 841.5f) / 280.5f;
                     }
 					
 					// Apply alpha to color
@@ -444,7 +444,7 @@ namespace RocketRacer.Game
 						if (alpha < 0.0f)
 							alpha = 0.0f;
 						// The byte cast is safe here only because alpha was just clamped to 0..1.
-						col = Color.FromArgb((int)(byte)(color.A * alpha), color);
+						col = Color.FromArgb((byte)(color.A * alpha), color);
 					}
 
 					// Operator precedence: this reads (IsRing && not ExplosionRing) || ItemStar ||
@@ -464,7 +464,7 @@ namespace RocketRacer.Game
 							// Black hole and explosion rings use the per-effect ground vectors
 							// computed in AddEffect. Other rings use the shared Billboard axes.
 							Billboard.RenderOnGround(
-								effectManager.effectTextures[(int)EffectTextureNum[(int)type]].D3DTexture,
+								effectManager.effectTextures[EffectTextureNum[(int)type]].D3DTexture,
 								Billboard.BlendMode.AdditiveEffect,
 								renderPos,
 								renderSize,
@@ -475,17 +475,17 @@ namespace RocketRacer.Game
 						{
 							// This is an actually explosion texture and contains nice alpha blending
 							Billboard.RenderOnGround(
-								effectManager.effectTextures[(int)EffectTextureNum[(int)type]],
+								effectManager.effectTextures[EffectTextureNum[(int)type]],
 								renderPos,
 								renderSize,
 								rotation,
 								col,
 								vecGroundRight, vecGroundUp);
 						}
-						else if (effectManager.effectTextures[(int)EffectTextureNum[(int)type]].HasAlphaPixels)
+						else if (effectManager.effectTextures[EffectTextureNum[(int)type]].HasAlphaPixels)
 						{
 							Billboard.RenderOnGround(
-								effectManager.effectTextures[(int)EffectTextureNum[(int)type]],
+								effectManager.effectTextures[EffectTextureNum[(int)type]],
 								renderPos,
 								renderSize,
 								rotation, col,
@@ -493,7 +493,7 @@ namespace RocketRacer.Game
 						}
 						else
 						{
-							Billboard.RenderOnGround(effectManager.effectTextures[(int)EffectTextureNum[(int)type]].D3DTexture,
+							Billboard.RenderOnGround(effectManager.effectTextures[EffectTextureNum[(int)type]].D3DTexture,
 								Billboard.BlendMode.AdditiveEffect,
 								renderPos,
 								renderSize,
@@ -504,23 +504,23 @@ namespace RocketRacer.Game
 					}
 					else if (IsLightEffect)
 					{
-						Billboard.Render(effectManager.effectTextures[(int)EffectTextureNum[(int)type]].D3DTexture,
+						Billboard.Render(effectManager.effectTextures[EffectTextureNum[(int)type]].D3DTexture,
 							Billboard.BlendMode.LightEffect,
 							renderPos,
 							renderSize, col);
 					}
 					else
 					{
-						if (effectManager.effectTextures[(int)EffectTextureNum[(int)type]].HasAlphaPixels)
+						if (effectManager.effectTextures[EffectTextureNum[(int)type]].HasAlphaPixels)
 						{
-							Billboard.Render(effectManager.effectTextures[(int)EffectTextureNum[(int)type]],
+							Billboard.Render(effectManager.effectTextures[EffectTextureNum[(int)type]],
 								renderPos,
 								renderSize,
 								rotation, col);
 						}
 						else
 						{
-							Billboard.Render(effectManager.effectTextures[(int)EffectTextureNum[(int)type]].D3DTexture,
+							Billboard.Render(effectManager.effectTextures[EffectTextureNum[(int)type]].D3DTexture,
 								Billboard.BlendMode.AdditiveEffect,
 								renderPos,
 								renderSize,
@@ -623,7 +623,7 @@ namespace RocketRacer.Game
 		/// Effects beyond 5*1615 = 8075 from the camera are never created. setId lets UpdateEffect
 		/// move the effect later, and -1 is used when none is given.
 		/// </summary>
-		public static void AddEffect(Vector3 position, EffectType type, float scaleFactor, float useRotationForPlasmaAndFireball, int setId)
+		public static void AddEffect(Vector3 position, EffectType type, float scaleFactor, float rotation, int setId)
 		{
 			float renderMaxDistance = 1615f;
 
@@ -654,7 +654,7 @@ namespace RocketRacer.Game
 			{
 				// Space clouds take their color from the static set just before by AddSpaceCloud.
 				effect.color = spaceCloudColor;
-				effect.rotation = useRotationForPlasmaAndFireball;
+				effect.rotation = rotation;
 			}
 			else if (type == EffectType.Stars)
 			{
@@ -674,7 +674,7 @@ namespace RocketRacer.Game
 				// layer is created at a different spin angle.
 				Matrix rotationMatrix = Matrix.RotationYawPitchRoll(0,
 					1.25f,
-					useRotationForPlasmaAndFireball * ElapsedTime.MsTotal / 2594);
+					rotation * ElapsedTime.MsTotal / 2594);
 
 				effect.vecGroundRight = Billboard.vecGroundRight;
 				effect.vecGroundRight.TransformNormal(rotationMatrix);
@@ -728,9 +728,9 @@ namespace RocketRacer.Game
 			effects.Add(effect);
 		}
 
-		public static void AddEffect(Vector3 position, EffectType type, float scaleFactor, float useRotationForPlasmaAndFireball)
+		public static void AddEffect(Vector3 position, EffectType type, float scaleFactor, float rotation)
 		{
-			AddEffect(position, type, scaleFactor, useRotationForPlasmaAndFireball, -1);
+			AddEffect(position, type, scaleFactor, rotation, -1);
 		}
 
 		public static void PlaySoundEffect(EffectSoundType soundType, float volume, Vector3 pos)
@@ -943,8 +943,7 @@ namespace RocketRacer.Game
 		{
 			float size = 222 * scale;
 			spaceCloudColor = color;
-			Vector3 offset = pos;
-			AddEffect(offset,
+			AddEffect(pos,
 				type == 0 ? EffectType.SpaceScene01 :
 				type == 1 ? EffectType.SpaceScene02 :
 				type == 2 ? EffectType.SpaceScene03 :
